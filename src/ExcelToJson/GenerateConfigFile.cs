@@ -56,9 +56,7 @@ namespace ExcelToJson
 
             string rawstr;
 
-            // The file is read as ASCII, so any non-ASCII character in it comes back as '?' and is
-            // written out that way.
-            rawstr = File.ReadAllText(path, Encoding.ASCII);
+            rawstr = File.ReadAllText(path, Encoding.UTF8);
 
             // Splitting on "\r\n" only means a file with bare "\n" endings stays one line, and no
             // generated lines are then found or removed.
@@ -124,7 +122,6 @@ namespace ExcelToJson
 
             using (var fs = new FileStream(path, FileMode.Open, FileAccess.ReadWrite))
             {
-                // Written back as UTF-8 although it was read as ASCII.
                 StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
                 if (sw != null)
                 {

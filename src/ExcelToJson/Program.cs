@@ -40,9 +40,9 @@ namespace ExcelToJson
             else
             {
 
-                // Must run before the exports, which use _confiMgr. If it returns early, _confiMgr
-                // stays null and the calls that follow throw.
-                LoadCfgTable();
+                // Must run before the exports, which use _confiMgr; without a name table nothing is
+                // deleted or written.
+                if (!LoadCfgTable()) return;
                 // Clears old JSON before writing new files.
                 IOTool.DeleteCsFile(inputParam.outResPath);
                 ExportAllToJsonFile();
@@ -79,7 +79,7 @@ namespace ExcelToJson
             inputParam.InitPathData(args);
         }
 
-        static void LoadCfgTable()
+        static bool LoadCfgTable()
         {
 
             var _dir = new DirectoryInfo(inputParam.cfgPath);
@@ -89,7 +89,7 @@ namespace ExcelToJson
             if (_filsInfo == null || _filsInfo.Length == 0)
             {
                 MyConsloe.Error("读取路径错误,未能读取到配置表");
-                return;
+                return false;
             }
 
 
@@ -99,7 +99,7 @@ namespace ExcelToJson
             if (string.IsNullOrEmpty(_filePath))
             {
                 MyConsloe.Error("未能读取到名字 nameCfg.xlsx");
-                return;
+                return false;
 
             }
 
@@ -111,6 +111,7 @@ namespace ExcelToJson
             var _tableJson = ExcelConvert.instance.ReadTableTojson(_tableDataArg[0]);
 
             _confiMgr.InitCfg(_tableJson, inputParam.cfgPath);
+            return true;
         }
 
         /// <summary>

@@ -132,8 +132,7 @@ namespace ExcelToJson
                 var file = fileNames[i];
                 Console.WriteLine(file);
                 var _josnStr = File.ReadAllText(file);
-                // Splitting only on '\\' assumes Windows-style paths.
-                var _arr = file.Split('\\');
+                var _arr = file.Split('\\', '/');
                 var _fileName = _arr[_arr.Length - 1].Replace(".json", "");
 
 
@@ -201,7 +200,7 @@ namespace ExcelToJson
 
             }
 
-            var finalpath = excelPath + "\\" + _fileName + ".xlsx";
+            var finalpath = excelPath + "/" + _fileName + ".xlsx";
             if (File.Exists(finalpath))
             {
                 File.Delete(finalpath);

@@ -142,6 +142,7 @@ namespace ExcelToJson.Tools
             {
                 DateTime time1 = System.DateTime.Now;
 
+                System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
                 var table = ExcelDataReader.ExcelReaderFactory.CreateReader(stream).AsDataSet().Tables;
 
                 DateTime time2 = System.DateTime.Now;
@@ -222,16 +223,11 @@ namespace ExcelToJson.Tools
                 {
                    
 
-                    // The type words are stripped to recover the name, which also removes them
-                    // from inside the name itself: for "pointList" the result is "pList".
-                    string _arrFieldName =item.Key.Replace("List<", string.Empty);
-                    _arrFieldName = _arrFieldName.Replace("> ", string.Empty);
-                    _arrFieldName = _arrFieldName.Replace("int", string.Empty);
-                    _arrFieldName = _arrFieldName.Replace("float", string.Empty);
-                    _arrFieldName = _arrFieldName.Replace("string", string.Empty);
-                    _arrFieldName = _arrFieldName.Replace("double", string.Empty);
+                    // The key is the type, "List<int> ", followed by the name.
+                    int _nameIndex = item.Key.IndexOf("> ") + 2;
+                    string _arrFieldName = item.Key.Substring(_nameIndex);
 
-                    var _arrFieldType = item.Key.Replace(_arrFieldName, string.Empty);
+                    var _arrFieldType = item.Key.Substring(0, _nameIndex);
 
                     data[_arrFieldName] = FiledsTypeConvert.instance.ConverType(_arrFieldType, item.Value);
                 }

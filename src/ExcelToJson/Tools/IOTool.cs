@@ -35,11 +35,11 @@ namespace ExcelToJson.Tools
         }
 
         /// <summary>
-        /// Splits on '\' only and keeps the text before the first dot, so "C:\data\item.cfg.xlsx"
-        /// gives "item".
+        /// Splits on '\' and '/' and keeps the text before the first dot, so
+        /// "C:\data\item.cfg.xlsx" gives "item".
         /// </summary>
         public static string GetFileName(string path){
-            var strs= path.Split('\\');
+            var strs= path.Split('\\', '/');
             var tStr = strs[strs.Length-1];
             var retStr = tStr.Split('.')[0];
             return retStr;
