@@ -119,10 +119,7 @@ namespace LitJson
                     while (lexer.Token != ']')
                     {
                         if (instance.Count > 0)
-                        {
-                            Expect(lexer, ',');
-                            lexer.NextToken();
-                        }
+                            Skip(lexer, ',');
                         instance.Add(ReadValue(factory, lexer));
                         lexer.NextToken();
                     }
@@ -133,15 +130,11 @@ namespace LitJson
                     while (lexer.Token != '}')
                     {
                         if (instance.Count > 0)
-                        {
-                            Expect(lexer, ',');
-                            lexer.NextToken();
-                        }
+                            Skip(lexer, ',');
                         Expect(lexer, (int)ParserToken.CharSeq);
                         string name = lexer.StringValue;
                         lexer.NextToken();
-                        Expect(lexer, ':');
-                        lexer.NextToken();
+                        Skip(lexer, ':');
                         instance[name] = ReadValue(factory, lexer);
                         lexer.NextToken();
                     }
@@ -172,6 +165,12 @@ namespace LitJson
         {
             if (lexer.Token != token)
                 throw new FormatException("Expected " + Describe(token) + " but found " + Describe(lexer.Token) + " in JSON text");
+        }
+
+        private static void Skip(Lexer lexer, int token)
+        {
+            Expect(lexer, token);
+            lexer.NextToken();
         }
 
         private static string Describe(int token)
