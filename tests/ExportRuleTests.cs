@@ -26,11 +26,7 @@ namespace ExcelToJson.Tests
         {
             using var ws = new Workspace();
             string cfg = ws.Dir("cfg");
-            Workspace.WriteSheet(Path.Combine(cfg, "nameCfg.xlsx"), "nameCfg",
-                new object[] { "表名", "数据名", "类名", "ts名" },
-                new object[] { "cfgName", "dataName", "csCfgName", "tsName" },
-                new object[] { "string", "string", "string", "string" },
-                new object[] { "Pos", "pos", "PosCfg", "PosCfg" });
+            Workspace.NameTable(cfg, "Pos");
             Workspace.WriteSheet(Path.Combine(cfg, "Pos.xlsx"), "Pos",
                 new object[] { "编号", "点", "点", "名" },
                 new object[] { "id", "points[0]", "points[1]", "stringList[0]" },
@@ -40,6 +36,24 @@ namespace ExcelToJson.Tests
             Workspace.Run("-InputFolder", cfg, "-OutResFolder", ws.Dir("json") + "/");
 
             Assert.Equal("[{\"id\":1,\"points\":[3,4],\"stringList\":[\"x\"]}]", ws.Read("json", "pos.json"));
+        }
+
+        [Fact]
+        public void RowWhoseIdIsCommentedOutIsLeftOut()
+        {
+            using var ws = new Workspace();
+            string cfg = ws.Dir("cfg");
+            Workspace.NameTable(cfg, "Monster");
+            Workspace.WriteSheet(Path.Combine(cfg, "Monster.xlsx"), "Monster",
+                new object[] { "编号", "名字", "血量" },
+                new object[] { "id", "name", "hp" },
+                new object[] { "int", "string", "int" },
+                new object[] { 1, "Goblin", 120 },
+                new object[] { "#3", "Ghost", 1 });
+
+            Workspace.Run("-InputFolder", cfg, "-OutResFolder", ws.Dir("json") + "/");
+
+            Assert.Equal("[{\"id\":1,\"name\":\"Goblin\",\"hp\":120}]", ws.Read("json", "monster.json"));
         }
 
         [Fact]

@@ -35,6 +35,7 @@ namespace ExcelToJson.Tests
 
             using var workbook = new XLWorkbook(Path.Combine(ws.Root, "xlsx", "s1.xlsx"));
             var sheet = workbook.Worksheet("s1");
+            Assert.Equal("id", sheet.Cell(2, 1).GetString());
             Assert.Equal("commandType", sheet.Cell(2, 2).GetString());
             Assert.Equal("string", sheet.Cell(3, 2).GetString());
             Assert.Equal("*", sheet.Cell(3, 3).GetString());

@@ -37,16 +37,24 @@ namespace ExcelToJson.Tests
         }
 
         /// <summary>
+        /// nameCfg.xlsx naming one table: Item gives item.json and ItemCfg.
+        /// </summary>
+        public static void NameTable(string cfg, string table)
+        {
+            WriteSheet(Path.Combine(cfg, "nameCfg.xlsx"), "nameCfg",
+                new object[] { "表名", "数据名", "类名", "ts名" },
+                new object[] { "cfgName", "dataName", "csCfgName", "tsName" },
+                new object[] { "string", "string", "string", "string" },
+                new object[] { table, table.ToLower(), table + "Cfg", table + "Cfg" });
+        }
+
+        /// <summary>
         /// nameCfg.xlsx and Item.xlsx, with a client-only and a server-only column.
         /// </summary>
         public string ItemTables()
         {
             string cfg = Dir("cfg");
-            WriteSheet(Path.Combine(cfg, "nameCfg.xlsx"), "nameCfg",
-                new object[] { "表名", "数据名", "类名", "ts名" },
-                new object[] { "cfgName", "dataName", "csCfgName", "tsName" },
-                new object[] { "string", "string", "string", "string" },
-                new object[] { "Item", "item", "ItemCfg", "ItemCfg" });
+            NameTable(cfg, "Item");
             WriteSheet(Path.Combine(cfg, "Item.xlsx"), "Item",
                 new object[] { "编号", "名字", "价格", "标签", "奖励", "编号组", "编号组", "图标", "掉落" },
                 new object[] { "id", "name", "price", "tags", "award", "ids[0]", "ids[1]", "icon<C>", "drop<S>" },

@@ -144,7 +144,7 @@ namespace ExcelToJson
 
 
         /// <summary>
-        /// Rebuilds the three header rows that ConvertStory reads: Id and commandType come first,
+        /// Rebuilds the three header rows that ConvertStory reads: id and commandType come first,
         /// and the other columns are "*" so that every cell carries its own key.
         /// </summary>
         public void WriteExcel(string jsonList, string excelPath, string _fileName)
@@ -153,7 +153,7 @@ namespace ExcelToJson
             var ws = excel.AddWorksheet(_fileName);
             //添加描述
             ws.Cell(1, 1).Value = "Id";
-            ws.Cell(2, 1).Value = "Id";
+            ws.Cell(2, 1).Value = "id";
             ws.Cell(3, 1).Value = "int";
 
 

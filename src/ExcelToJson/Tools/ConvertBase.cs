@@ -237,9 +237,9 @@ namespace ExcelToJson.Tools
 
                 var _txtVal = _rows[i][0];
 
-                // A row with an empty first column is dropped only after it has been built, and
-                // the error is logged.
-                if (_txtVal.GetType().Name == "System.DBNull" ||  string.IsNullOrWhiteSpace(_txtVal.ToString()))
+                // A row with an empty first column, or an id that IsContinue left out, is dropped
+                // only after it has been built, and the error is logged.
+                if (_txtVal.GetType().Name == "System.DBNull" ||  string.IsNullOrWhiteSpace(_txtVal.ToString()) || IsContinue(_txtFields, _txtVal, fieldTypes[0]))
                 {
                     MyConsloe.Error( "检测到空的id,不导入本条数据 "+ _txtVal.ToString() + " Key " + _txtFields.ToString()+"  TableName : "+ dataTable.TableName+" 行 " + (i+1));
                     continue;
