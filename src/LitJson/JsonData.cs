@@ -111,10 +111,8 @@ namespace LitJson
         {
             if (_type == JsonType.Array)
             {
-                writer.WriteArrayStart();
-                foreach (JsonData item in _list)
-                    JsonMapper.WriteValue(item, writer);
-                writer.WriteEnd();
+                // The mapper writes a list element by element.
+                JsonMapper.WriteValue(_list, writer);
             }
             else if (_type == JsonType.Object)
             {

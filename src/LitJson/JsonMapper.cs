@@ -223,7 +223,7 @@ namespace LitJson
             if (typeof(IList).IsAssignableFrom(type))
             {
                 // A list that is not generic keeps JsonData elements.
-                metadata.ElementType = type.IsGenericType ? type.GetGenericArguments()[0] : null;
+                metadata.ElementType = type.IsGenericType ? type.GetGenericArguments()[0] : typeof(JsonData);
             }
             else
             {
