@@ -89,7 +89,7 @@ public static class MyConsloe
     public static void LogTableName(string srcTabName, string jsonName)
     {
         //增加空格 对齐日志
-        if (srcTabName.Length < 28)
+        if (srcTabName.Length < 36)
         {
             for (int i = (36 - srcTabName.Length), j = 0; j < i; j++)
             {

@@ -55,7 +55,10 @@ namespace ExcelToJson
             List<DataTable> list = new List<DataTable>();
             Program.ExcelToJson(ref list,param.cfgPath);
             if (list == null || list.Count==0)
+            {
                 MyConsloe.Error("转换 DataTable 失败");
+                return;
+            }
 
             MyConsloe.Log("开始导出CS脚本", ConsoleColor.White);
             DateTime time = DateTime.Now;
@@ -133,7 +136,7 @@ namespace ExcelToJson
             classText = classText.Replace(TV_ClassName, tableName);
 
             //创建存储文件
-            FileStream fileStream = new FileStream(outPutPath + "/" + tableName + OutFileExt, FileMode.Create, FileAccess.Write);
+            using FileStream fileStream = new FileStream(outPutPath + "/" + tableName + OutFileExt, FileMode.Create, FileAccess.Write);
             string varText = string.Empty;
             List<string> typeList = new List<string>();
             for (int i = 0; i < arrLen; i++)

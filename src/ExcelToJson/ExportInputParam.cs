@@ -43,8 +43,8 @@ namespace ExcelToJson
             }
 
             // Each flag takes the next argument as its value, so a flag given as the last argument
-            // throws IndexOutOfRangeException. When a flag repeats, the last one wins.
-            for (int i = 0; i < args.Length; i++)
+            // is left unset. When a flag repeats, the last one wins.
+            for (int i = 0; i < args.Length - 1; i++)
             {
                 if (args[i].Equals("-ExportType"))
                 {

@@ -39,8 +39,8 @@ namespace ExcelToJson
             List<DataTable> list = new List<DataTable>();
             Program.ExcelToJson(ref list, filePath);
 
-            // The error is only logged; an empty list just produces no files.
-            if (list == null || list.Count == 0) MyConsloe.Error("转换 DataTable 失败");
+            // The error stops the export, so the output folder is not cleared.
+            if (list == null || list.Count == 0) { MyConsloe.Error("转换 DataTable 失败"); return; }
 
             MyConsloe.Log("开始导出TS脚本", ConsoleColor.White);
             
@@ -103,7 +103,7 @@ namespace ExcelToJson
             builder = builder.Replace(TV_ClassName, _className);
 
             //建立本文件
-            FileStream fileIO = new FileStream(outPutPath + "/"+ _className + OutFileExt, FileMode.Create, FileAccess.Write);
+            using FileStream fileIO = new FileStream(outPutPath + "/"+ _className + OutFileExt, FileMode.Create, FileAccess.Write);
 
             string fileFieldTemplate = string.Empty; //字段声明
 

@@ -143,7 +143,8 @@ namespace ExcelToJson.Tools
                 DateTime time1 = System.DateTime.Now;
 
                 System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
-                var table = ExcelDataReader.ExcelReaderFactory.CreateReader(stream).AsDataSet().Tables;
+                using var reader = ExcelDataReader.ExcelReaderFactory.CreateReader(stream);
+                var table = reader.AsDataSet().Tables;
 
                 DateTime time2 = System.DateTime.Now;
 
