@@ -16,7 +16,7 @@ namespace ExcelToJson.Tests
             File.WriteAllText(registry, "    public static Type[] types = {\r\n//CsStart\r\n    };\r\n                //CaseCodeStart\r\n                //CaseCodeEnd\r\n");
 
             Workspace.Run("-ExportType", "Client", "-InputFolder", cfg, "-OutResFolder", ws.Dir("json") + "/",
-                "-OutCodeFolder", ws.Dir("cs"), "-GenerateCfgIniPath", registry);
+                "-OutCodeFolder", Path.Combine(ws.Root, "cs"), "-GenerateCfgIniPath", registry);
 
             Assert.Equal(ItemJsonStart + "\"icon\":\"s.png\",\"ids\":[7,8]},{\"id\":2,\"name\":\"Shield\",\"price\":2.0,\"tags\":[\"c\"],\"award\":[{\"propId\":1003,\"num\":1}],\"icon\":\"h.png\",\"ids\":[9,10]}]",
                 ws.Read("json", "item.json"));

@@ -74,6 +74,7 @@ namespace ExcelToJson
             // Existing generated scripts in the output folder are deleted before writing, so
             // classes of removed sheets do not linger.
             IOTool.DeleteCsFile(param.outCodePath);
+            IOTool.CreateDirectory(param.outCodePath);
 
             MyConsloe.Log("导出脚本路径: " + param.outCodePath, ConsoleColor.Blue);
 
