@@ -85,13 +85,12 @@ namespace ExcelToJson
             {
                 Export(list[i], param.outCodePath, tempalte);
                 string scriptName = Program.GetScriptName(list[i].TableName);
-                string getScriptSt = scriptName;
                 // Each table adds one typeof line to the registry list and one switch case that
                 // parses a JSON string into a list of that class.
                 string s2 = @"         typeof(" + scriptName + "),\r\n";
                 cfgCsDic.Add(s2);
-                string s1 = "\t\t\t\tcase \"" + getScriptSt + "\":\r\n";
-                s1 += "\t\t\t\t\treturn ConvertBase(JsonMapper.ToObject<List<" + getScriptSt + ">>(str));\r\n";
+                string s1 = "\t\t\t\tcase \"" + scriptName + "\":\r\n";
+                s1 += "\t\t\t\t\treturn ConvertBase(JsonMapper.ToObject<List<" + scriptName + ">>(str));\r\n";
                 dicGet.Add(s1);
             }
 
@@ -259,13 +258,9 @@ namespace ExcelToJson
         /// <returns></returns>
         public static string ChangeLower(string str)
         {
-            string temp = str;
-
             // Lowercases only the first character, e.g. "HpMax" becomes "hpMax"; an empty string
             // throws.
-            string name = temp[0].ToString().ToLower() + temp.Substring(1); 
-
-            return name;
+            return str[0].ToString().ToLower() + str.Substring(1);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace ExcelToJson
 
             DateTime _time2 = System.DateTime.Now;
             TimeSpan _outTime = _time2 - time1;
-            MyConsloe.Log("Create All File Used Time : " + (_outTime.TotalSeconds), ConsoleColor.White);
+            MyConsloe.Log("Create All File Used Time : " + _outTime.TotalSeconds, ConsoleColor.White);
 
         }
 
@@ -221,10 +221,7 @@ namespace ExcelToJson
         /// </summary>
         public static string ChangeLower(string str)
         {
-            string st = str;
-            string p1;
-            p1 = st[0].ToString().ToLower() + st.Substring(1);
-            return p1;
+            return str[0].ToString().ToLower() + str.Substring(1);
         }
 
         /// <summary>

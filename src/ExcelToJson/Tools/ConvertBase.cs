@@ -73,17 +73,17 @@ namespace ExcelToJson.Tools
 
                 if (_isArr && isZero)
                 {
-                    names[i] = (_fieldName);
+                    names[i] = _fieldName;
                     filedNameList.Add(_fieldName);
                 }
                 else if(!_isArr)
                 {
-                    names[i] = (_fieldName );
+                    names[i] = _fieldName;
 
                 }
                 else
                 {
-                    names[i] = (_fieldName);
+                    names[i] = _fieldName;
                 }
             }
 
@@ -116,17 +116,17 @@ namespace ExcelToJson.Tools
 
                 if (_isArr && isZero)
                 {
-                    types[i] = (_fieldType);
+                    types[i] = _fieldType;
                     filedNameList.Add(_fieldName);
                 }
                 else if (!_isArr)
                 {
-                    types[i] = (_fieldType);
+                    types[i] = _fieldType;
 
                 }
                 else
                 {
-                    types[i] = (_fieldType);
+                    types[i] = _fieldType;
                 }
             }
 
@@ -150,7 +150,7 @@ namespace ExcelToJson.Tools
 
                 var _time = time2 - time1;
 
-                MyConsloe.LogTableName(xlsxPath, _time.TotalSeconds.ToString()??"");               
+                MyConsloe.LogTableName(xlsxPath, _time.TotalSeconds.ToString());               
                 return table;
             }
         }
@@ -160,7 +160,6 @@ namespace ExcelToJson.Tools
 
             AddDic(dataTable);
             int rownum = dataTable.Rows.Count;
-            int colnum = dataTable.Columns.Count;
              
             string[] fieldNames = GetFiledsNames(dataTable);
             string[] fieldTypes = GetFiledsTypes(dataTable);
@@ -176,7 +175,6 @@ namespace ExcelToJson.Tools
             {
                 //按行读 每一行数据是一个字典 最后拼接到一起
                 JsonData data = new JsonData();
-                var _raw = _rows[i];
                 //读每一列
                 for (int j = 0; j < fieldNames.Length; j++)
                 {
@@ -240,9 +238,9 @@ namespace ExcelToJson.Tools
 
                 // A row with an empty first column, or an id that IsContinue left out, is dropped
                 // only after it has been built, and the error is logged.
-                if (_txtVal.GetType().Name == "System.DBNull" ||  string.IsNullOrWhiteSpace(_txtVal.ToString()) || IsContinue(_txtFields, _txtVal, fieldTypes[0]))
+                if (_txtVal.GetType().ToString() == "System.DBNull" ||  string.IsNullOrWhiteSpace(_txtVal.ToString()) || IsContinue(_txtFields, _txtVal, fieldTypes[0]))
                 {
-                    MyConsloe.Error( "检测到空的id,不导入本条数据 "+ _txtVal.ToString() + " Key " + _txtFields.ToString()+"  TableName : "+ dataTable.TableName+" 行 " + (i+1));
+                    MyConsloe.Error( "检测到空的id,不导入本条数据 "+ _txtVal.ToString() + " Key " + _txtFields+"  TableName : "+ dataTable.TableName+" 行 " + (i+1));
                     continue;
                 }
 

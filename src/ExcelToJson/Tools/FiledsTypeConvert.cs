@@ -263,7 +263,6 @@ namespace ExcelToJson.Tools
                 else
                     c = ' ';
 
-                p = new JsonData();
                 var pp = propList[i].Split(c);
                 // An entry with no separator yields only propId. int.Parse throws on empty or
                 // non-numeric parts.
@@ -350,9 +349,7 @@ namespace ExcelToJson.Tools
             else
             {
                 List<List<string>> list = FormatStrAry(str);
-                List<List<int>> retList = new List<List<int>>( );
-
-                retList = list.ConvertAll(x =>
+                List<List<int>> retList = list.ConvertAll(x =>
                 {
                     return x.ConvertAll(y => {
                         return Convert.ToInt32(y);
@@ -464,7 +461,7 @@ namespace ExcelToJson.Tools
             if (arg[0].GetType().ToString() == "System.DBNull")
                 return JsonMapper.ToObject(JsonMapper.ToJson(new List<double>()));
             else
-                return JsonMapper.ToObject(JsonMapper.ToJson(Array.ConvertAll(arg.ToArray(), s => s !=System.DBNull.Value ? (double)ConvertDouble(s) : (double)0.0)));
+                return JsonMapper.ToObject(JsonMapper.ToJson(Array.ConvertAll(arg.ToArray(), s => s !=System.DBNull.Value ? (double)ConvertDouble(s) : 0.0)));
         }
         #endregion
     }
