@@ -64,12 +64,12 @@ namespace ExcelToJson
             DateTime time = DateTime.Now;
 
             
-            string tempalte =m_Template;
+            string template =m_Template;
             // A template file at tempCodePath overrides the built-in template; its text, not its
             // path, is handed to the per-table Export.
             if (File.Exists(param.tempCodePath))
             {
-                tempalte = File.ReadAllText(param.tempCodePath);
+                template = File.ReadAllText(param.tempCodePath);
             }
             // Existing generated scripts in the output folder are deleted before writing, so
             // classes of removed sheets do not linger.
@@ -83,7 +83,7 @@ namespace ExcelToJson
 
             for (int i = 0; i < list.Count; i++)
             {
-                Export(list[i], param.outCodePath, tempalte);
+                Export(list[i], param.outCodePath, template);
                 string scriptName = Program.GetScriptName(list[i].TableName);
                 // Each table adds one typeof line to the registry list and one switch case that
                 // parses a JSON string into a list of that class.
@@ -112,11 +112,11 @@ namespace ExcelToJson
         public static void Export(DataTable table, string outPutPath, string outTemplatePath = null)
         {
             // An empty or null template argument falls back to the built-in m_Template.
-            string tempalte = m_Template;
+            string template = m_Template;
 
             if (!string.IsNullOrEmpty(outTemplatePath))
             {
-                tempalte = outTemplatePath;
+                template = outTemplatePath;
             }
 
             DataRowCollection rows = table.Rows;
@@ -129,7 +129,7 @@ namespace ExcelToJson
             // the same positions.
             int arrLen = rows[1].ItemArray.Length;
 
-            string classText = tempalte;
+            string classText = template;
             // The class name and file name both come from GetScriptName, so a sheet whose mapped
             // name is empty gives a file named only ".cs".
             string tableName = Program.GetScriptName(table.TableName);
@@ -163,8 +163,8 @@ namespace ExcelToJson
 
                     // Columns typed "ignore" or "ID", whose type or name starts with "#", or named
                     // "ID" in any case, get no property.
-                    bool isMetch = (type == "ignore" || type.ToUpper().Equals("ID") || type.StartsWith("#") || varName.StartsWith("#") || varName.ToUpper().Equals("ID"));
-                    if (isMetch)
+                    bool isMatch = (type == "ignore" || type.ToUpper().Equals("ID") || type.StartsWith("#") || varName.StartsWith("#") || varName.ToUpper().Equals("ID"));
+                    if (isMatch)
                     {
                         continue;
                     }

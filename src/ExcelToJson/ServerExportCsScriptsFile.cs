@@ -89,7 +89,7 @@ namespace ExcelToJson
             object[] colNameArr = _rows[0].ItemArray;
             object[] fieldNameArr = _rows[1].ItemArray;
             object[] fieldTypeArr = _rows[2].ItemArray;
-            int _conutField = _rows[1].ItemArray.Length;
+            int _countField = _rows[1].ItemArray.Length;
 
 
 
@@ -110,7 +110,7 @@ namespace ExcelToJson
             //补充类的变量
             List<string> filedNameList = new List<string>();
 
-            for (int i = 0; i < _conutField; i++)
+            for (int i = 0; i < _countField; i++)
             {
                 string _descript = "";
 
@@ -194,7 +194,7 @@ namespace ExcelToJson
                 fileFieldTemplate = fileFieldTemplate.Insert(fileFieldTemplate.Length, _descript + "\t\t" + _fieldName + ":" + _fieldType + ",");
 
                 //不是最后一个变量则换行
-                if (i != _conutField - 1)
+                if (i != _countField - 1)
                 {
                     fileFieldTemplate = fileFieldTemplate.Insert(fileFieldTemplate.Length, "\n");
                 }

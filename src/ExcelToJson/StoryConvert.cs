@@ -131,12 +131,12 @@ namespace ExcelToJson
             {
                 var file = fileNames[i];
                 Console.WriteLine(file);
-                var _josnStr = File.ReadAllText(file);
+                var _jsonStr = File.ReadAllText(file);
                 var _arr = file.Split('\\', '/');
                 var _fileName = _arr[_arr.Length - 1].Replace(".json", "");
 
 
-                WriteExcel(_josnStr, excelPath, _fileName);
+                WriteExcel(_jsonStr, excelPath, _fileName);
             }
             MyConsloe.Log("完成 : " + excelPath, ConsoleColor.White);
             Console.ReadLine();

@@ -28,13 +28,13 @@ namespace ExcelToJson.Tools
 
         public string[] GetFiledsDess(DataTable dataTable)
         {
-            int _clos = dataTable.Columns.Count;
+            int _cols = dataTable.Columns.Count;
             var _rows = dataTable.Rows;
-            string[] dess = new string[_clos];
+            string[] dess = new string[_cols];
 
             int _cIndex = 0;
 
-            for (int i = 0; i < _clos; i++)
+            for (int i = 0; i < _cols; i++)
             {
                 dess[i] = _rows[_cIndex][i].ToString();
             }
@@ -46,9 +46,9 @@ namespace ExcelToJson.Tools
         public string[] GetFiledsNames(DataTable dataTable)
         {
 
-            int _clos = dataTable.Columns.Count;
+            int _cols = dataTable.Columns.Count;
             var _rows = dataTable.Rows;
-            string[] names = new string[_clos];
+            string[] names = new string[_cols];
 
             // Row 2 is the type and row 1 the name. Every branch stores the same value, so
             // duplicate array columns keep their stripped name here and get merged later in
@@ -59,7 +59,7 @@ namespace ExcelToJson.Tools
 
             List<string> filedNameList = new List<string>();
 
-            for (int i = 0; i < _clos; i++)
+            for (int i = 0; i < _cols; i++)
             {
                 string _fieldType = _rows[_cIndex][i].ToString();
 
@@ -92,16 +92,16 @@ namespace ExcelToJson.Tools
 
         public string[] GetFiledsTypes(DataTable dataTable)
         {
-            int _clos = dataTable.Columns.Count;
+            int _cols = dataTable.Columns.Count;
             var _rows = dataTable.Rows;
-            string[] types = new string[_clos];
+            string[] types = new string[_cols];
 
             int _cIndex = 2;
             int _vIndex = 1;
 
             List<string> filedNameList = new List<string>();
 
-            for (int i = 0; i < _clos; i++)
+            for (int i = 0; i < _cols; i++)
             {
                 string _fieldType = _rows[_cIndex][i].ToString();
 
@@ -134,7 +134,7 @@ namespace ExcelToJson.Tools
         }
         protected DataTableCollection GetTables(string xlsxPath)
         {
-            if (!IOTool.ExistsFilePaht(xlsxPath)) return null;
+            if (!IOTool.ExistsFilePath(xlsxPath)) return null;
 
             // The file is opened read-only; Excel usually holds a lock on open workbooks, so this
             // may fail while one is open.

@@ -19,9 +19,9 @@ namespace ExcelToJson.Tools
         /// Keys here end with a space, so a lookup only succeeds when the type text keeps that
         /// trailing space.
         /// </summary>
-        private Dictionary<string, Func<List<object>, JsonData>> TypeConvertorManage2;
+        private Dictionary<string, Func<List<object>, JsonData>> ListTypeConvertorManage;
 
-        private static FiledsTypeConvert sigle;
+        private static FiledsTypeConvert single;
 
         /// <summary>
         /// Built on first access and reused afterwards. The constructor is private, so this is the
@@ -31,10 +31,10 @@ namespace ExcelToJson.Tools
         {
             get
             {
-                if (sigle == null)
-                    return sigle = new FiledsTypeConvert();
+                if (single == null)
+                    return single = new FiledsTypeConvert();
                 else
-                    return sigle;
+                    return single;
             }
         }
 
@@ -72,7 +72,7 @@ namespace ExcelToJson.Tools
                 {"double[][]",ConvertDoubleListAry},
             };
 
-            TypeConvertorManage2 = new Dictionary<string, Func<List<object>, JsonData>>()
+            ListTypeConvertorManage = new Dictionary<string, Func<List<object>, JsonData>>()
             {
                 {"List<string> ", ConvertListString},
                 {"List<int> ", ConvertListInt},
@@ -390,13 +390,13 @@ namespace ExcelToJson.Tools
             if (!string.IsNullOrEmpty(str) && str.Length > 1)
             {
                 char[] ToCharArray = str.ToCharArray();
-                List<char> strLsit = new List<char>();
+                List<char> strList = new List<char>();
                 for (int i = 0; i < ToCharArray.Length; i++) {
-                    strLsit.Add(ToCharArray[i]);
+                    strList.Add(ToCharArray[i]);
                 }
 
                 for (int i = 0; i < formatList.Count; i++) {
-                    var a = strLsit.Find((char x) => x.Equals(formatList[i]));
+                    var a = strList.Find((char x) => x.Equals(formatList[i]));
                     // Find returns '\0' when nothing matches, so a separator's absence is detected
                     // by comparing against the default char.
                     if (a != default(char)) {
@@ -420,9 +420,9 @@ namespace ExcelToJson.Tools
         public JsonData ConverType(string key, List<object> valueList)
         {
             // Unknown keys return null without logging.
-            if (TypeConvertorManage2.ContainsKey(key))
+            if (ListTypeConvertorManage.ContainsKey(key))
             {
-                return TypeConvertorManage2[key](valueList);
+                return ListTypeConvertorManage[key](valueList);
             }
             return null;
         }

@@ -71,7 +71,7 @@ namespace ExcelToJson.Tools
         /// </summary>
         /// <param name="path"></param>
         /// <returns></returns>
-        public static bool ExistsFilePaht(string path)
+        public static bool ExistsFilePath(string path)
         {
             if(File.Exists(path))
             {
