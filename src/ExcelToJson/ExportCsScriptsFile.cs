@@ -108,15 +108,15 @@ namespace ExcelToJson
         /// </summary>
         /// <param name="table">传入的表格的数据</param>
         /// <param name="outPutPath">导出cs脚本路径</param>
-        /// <param name="outTemplatePath"> 生成配置类的模板内容 如果传null则调用内置模板</param> 
-        public static void Export(DataTable table, string outPutPath, string outTemplatePath = null)
+        /// <param name="templateText"> 生成配置类的模板内容 如果传null则调用内置模板</param> 
+        public static void Export(DataTable table, string outPutPath, string templateText = null)
         {
             // An empty or null template argument falls back to the built-in m_Template.
             string template = m_Template;
 
-            if (!string.IsNullOrEmpty(outTemplatePath))
+            if (!string.IsNullOrEmpty(templateText))
             {
-                template = outTemplatePath;
+                template = templateText;
             }
 
             DataRowCollection rows = table.Rows;

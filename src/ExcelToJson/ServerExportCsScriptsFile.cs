@@ -46,11 +46,11 @@ namespace ExcelToJson
             
             DateTime time1 = System.DateTime.Now;
 
-            string m_template = ServerExportCsScriptsFile.m_Template;
+            string template = m_Template;
 
             if (File.Exists(outTemplatePath))
             {
-                m_template = File.ReadAllText(outTemplatePath);
+                template = File.ReadAllText(outTemplatePath);
             }
 
             // Clears the output folder before writing, so interfaces for sheets that have been
@@ -63,7 +63,7 @@ namespace ExcelToJson
 
             for (int i = 0; i < list.Count; i++)
             {
-                Export(list[i], outPutPath, m_template);
+                Export(list[i], outPutPath, template);
             }
 
             DateTime _time2 = System.DateTime.Now;
@@ -73,15 +73,15 @@ namespace ExcelToJson
         }
 
         /// <summary>
-        /// Despite its name, the third parameter holds the template text itself, not a path.
+        /// An empty or null template text falls back to m_Template.
         /// </summary>
-        public static void Export(DataTable table, string outPutPath ,string outTemplatePath=null)
+        public static void Export(DataTable table, string outPutPath ,string templateText=null)
         {
 
-            string m_Template = ServerExportCsScriptsFile.m_Template;
+            string template = m_Template;
 
-            if (!string.IsNullOrEmpty(outTemplatePath)) {
-                m_Template = outTemplatePath;
+            if (!string.IsNullOrEmpty(templateText)) {
+                template = templateText;
             }
 
             var _rows = table.Rows;
@@ -93,7 +93,7 @@ namespace ExcelToJson
 
 
 
-            string builder =m_Template;
+            string builder =template;
 
             string _className = Program.GetScriptName(table.TableName);
 
