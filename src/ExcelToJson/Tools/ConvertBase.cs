@@ -32,11 +32,11 @@ namespace ExcelToJson.Tools
             var _rows = dataTable.Rows;
             string[] dess = new string[_cols];
 
-            int _cIndex = 0;
+            int _descRow = 0;
 
             for (int i = 0; i < _cols; i++)
             {
-                dess[i] = _rows[_cIndex][i].ToString();
+                dess[i] = _rows[_descRow][i].ToString();
             }
 
             return dess;
@@ -53,19 +53,19 @@ namespace ExcelToJson.Tools
             // Row 2 is the type and row 1 the name. Every branch stores the same value, so
             // duplicate array columns keep their stripped name here and get merged later in
             // ReadSheet.
-            int _cIndex = 2;
-            int _vIndex = 1;
+            int _typeRow = 2;
+            int _nameRow = 1;
 
 
             List<string> filedNameList = new List<string>();
 
             for (int i = 0; i < _cols; i++)
             {
-                string _fieldType = _rows[_cIndex][i].ToString();
+                string _fieldType = _rows[_typeRow][i].ToString();
 
-                string _fieldName = _rows[_vIndex][i].ToString();
+                string _fieldName = _rows[_nameRow][i].ToString();
 
-                bool _isArr = _rows[_vIndex][i].ToString().Contains("[");
+                bool _isArr = _rows[_nameRow][i].ToString().Contains("[");
 
                 ExportUtils.ParseTypeVar(ref _fieldType, ref _fieldName);
 
@@ -96,18 +96,18 @@ namespace ExcelToJson.Tools
             var _rows = dataTable.Rows;
             string[] types = new string[_cols];
 
-            int _cIndex = 2;
-            int _vIndex = 1;
+            int _typeRow = 2;
+            int _nameRow = 1;
 
             List<string> filedNameList = new List<string>();
 
             for (int i = 0; i < _cols; i++)
             {
-                string _fieldType = _rows[_cIndex][i].ToString();
+                string _fieldType = _rows[_typeRow][i].ToString();
 
-                string _fieldName = _rows[_vIndex][i].ToString();
+                string _fieldName = _rows[_nameRow][i].ToString();
 
-                bool _isArr = _rows[_vIndex][i].ToString().Contains("[");
+                bool _isArr = _rows[_nameRow][i].ToString().Contains("[");
 
                 ExportUtils.ParseTypeVar(ref _fieldType, ref _fieldName);
 
