@@ -78,8 +78,8 @@ namespace ExcelToJson
 
             MyConsloe.Log("导出脚本路径: " + param.outCodePath, ConsoleColor.Blue);
 
-            List<string> cfgCsDic = new List<string>();
-            List<string> dicGet = new List<string>();
+            List<string> classNameList = new List<string>();
+            List<string> caseList = new List<string>();
 
             for (int i = 0; i < list.Count; i++)
             {
@@ -87,16 +87,16 @@ namespace ExcelToJson
                 string scriptName = Program.GetScriptName(list[i].TableName);
                 // Each table adds one typeof line to the registry list and one switch case that
                 // parses a JSON string into a list of that class.
-                string s2 = @"         typeof(" + scriptName + "),\r\n";
-                cfgCsDic.Add(s2);
-                string s1 = "\t\t\t\tcase \"" + scriptName + "\":\r\n";
-                s1 += "\t\t\t\t\treturn ConvertBase(JsonMapper.ToObject<List<" + scriptName + ">>(str));\r\n";
-                dicGet.Add(s1);
+                string classLine = @"         typeof(" + scriptName + "),\r\n";
+                classNameList.Add(classLine);
+                string caseLine = "\t\t\t\tcase \"" + scriptName + "\":\r\n";
+                caseLine += "\t\t\t\t\treturn ConvertBase(JsonMapper.ToObject<List<" + scriptName + ">>(str));\r\n";
+                caseList.Add(caseLine);
             }
 
             // The registry is written once after every table, from the lines gathered in table
             // order.
-            GenerateConfigFile.GenerateCfgFile(param.generateCfgIniPath, cfgCsDic, dicGet);
+            GenerateConfigFile.GenerateCfgFile(param.generateCfgIniPath, classNameList, caseList);
 
             DateTime nowTime = DateTime.Now;
             TimeSpan useTime = nowTime - time;
