@@ -222,8 +222,9 @@ namespace LitJson
 
             if (typeof(IList).IsAssignableFrom(type))
             {
-                // A list that is not generic keeps JsonData elements.
-                metadata.ElementType = type.IsGenericType ? type.GetGenericArguments()[0] : typeof(JsonData);
+                // A list that is not generic sets no element type, so ElementType gives JsonData.
+                if (type.IsGenericType)
+                    metadata.ElementType = type.GetGenericArguments()[0];
             }
             else
             {
